@@ -47,7 +47,7 @@ public class GrassManager : MonoBehaviour
         for (int i = 0; i < 3000; i++)
         {
             Vector3 endPos = -new Vector3(width / 2, 0, depth / 2) + transform.position + new Vector3(Random.Range(0, width), 0, Random.Range(0, depth));
-            Gizmos.DrawLine(transform.position + endPos, transform.position + endPos + Vector3.up * 0.1f);
+            Gizmos.DrawLine(endPos, endPos + Vector3.up * 0.1f);
         }
     }
 

@@ -63,8 +63,8 @@ public class MicInput : MonoBehaviour
             arrayList.Add(wavePeak);
         }
         arrayList.Sort();
-        // Takes the middle element of the sorted window, index 64 of 128.
-        float ninetyPercentile = (float)arrayList[_sampleWindow / 2];
+        // Takes the element nine tenths of the way up the sorted window, index 115 of 128.
+        float ninetyPercentile = (float)arrayList[_sampleWindow * 9 / 10];
         return ninetyPercentile * signalScale;
     }
 
