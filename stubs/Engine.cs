@@ -59,8 +59,7 @@ namespace UnityEngine
             }
         }
 
-        static IEnumerable<MonoBehaviour> Live() =>
-            objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>()).Where(b => b.awoken);
+        static IEnumerable<MonoBehaviour> Live() => Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.awoken);
 
         static bool Doomed(GameObject gameObject)
         {
