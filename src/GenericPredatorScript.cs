@@ -99,8 +99,9 @@ public class GenericPredatorScript : MonoBehaviour
         target = 0;
         // Sorted once by distance from the spawn point, so patches grown later are never targeted.
         grassTargets = _grass.OrderBy(x => Vector3.Distance(transform.position, x.transform.position)).ToList();
-        SetNextTarget(target);
+        // Set before SetNextTarget, which sends the predator back when there is no grass.
         myState = predatorState.following;
+        SetNextTarget(target);
         // Must follow SetNextTarget so it measures the distance to the first patch.
         _enterScreenDistance = Vector3.Distance(transform.position, nextTarget);
     }

@@ -42,6 +42,8 @@ public class MicInput : MonoBehaviour
     void StopMicrophone()
     {
         Microphone.End(_device);
+        // So that OnEnable starts it again.
+        _device = null;
     }
 
 
