@@ -69,20 +69,20 @@ public class GrassManager : MonoBehaviour
     void GeneratePatch()
     {
         // Every prefab needs a Grass component, and the list must not be empty.
-        GameObject tiles = Instantiate(grassPrefabs[Random.Range(0, grassPrefabs.Count)]);
-        tiles.transform.parent = parent.transform;
+        GameObject patch = Instantiate(grassPrefabs[Random.Range(0, grassPrefabs.Count)]);
+        patch.transform.parent = parent.transform;
 
         // A random point in a rectangle centred on this object; with width 5 and depth 3, x is
         // offset by up to 2.5 and z by up to 1.5.
         Vector3 endPos = -new Vector3(width / 2, 0, depth / 2) + transform.position + new Vector3(Random.Range(0f, width), 0, Random.Range(0f, depth));
-        tiles.transform.position = endPos;
-        tiles.GetComponent<Grass>().owner = this;
+        patch.transform.position = endPos;
+        patch.GetComponent<Grass>().owner = this;
 
-        tiles.GetComponent<Grass>().scale = Random.Range(0.25f, 0.4f);
+        patch.GetComponent<Grass>().scale = Random.Range(0.25f, 0.4f);
 
-        tiles.transform.localScale = tiles.GetComponent<Grass>().scale * Vector3.one;
+        patch.transform.localScale = patch.GetComponent<Grass>().scale * Vector3.one;
 
-        tiles.GetComponent<Grass>().maxGrassSize = Random.Range(0.8f, 1f);
+        patch.GetComponent<Grass>().maxGrassSize = Random.Range(0.8f, 1f);
     }
 
 
