@@ -50,7 +50,6 @@ public class MicInput : MonoBehaviour
     //get data from microphone into audioclip
     float LevelMax()
     {
-        float levelMax = 0;
         float[] waveData = new float[_sampleWindow];
         // Reads the window just behind the write position. It returns 0 until that many samples
         // exist, and again briefly after the loop wraps.

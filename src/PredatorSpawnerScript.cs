@@ -63,8 +63,7 @@ public class PredatorSpawnerScript : MonoBehaviour
         // A snapshot of the grass present at spawn time.
         var grass = FindObjectsOfType<Grass>();
         currPredator = Instantiate(allPredators[currentLevel], transform.position, Quaternion.identity, transform);
-        GenericPredatorScript asm = currPredator.GetComponent<GenericPredatorScript>();
-        asm.StartPredatoring(grass);
+        currPredator.GetComponent<GenericPredatorScript>().StartPredatoring(grass);
 
         // Incremented after spawning, so the first predator sees currentLevel 1 in IncreaseFear.
         currentLevel++;
