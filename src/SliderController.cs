@@ -34,7 +34,7 @@ public class SliderController : MonoBehaviour
     /// <summary>
     /// Hold time before a falling level is allowed to drop.
     /// </summary>
-    private float counter = 0.5f;
+    private float counter = waitValue;
     private const float waitValue = 0.5f;
 
     void Start()
